@@ -20,6 +20,15 @@ sealed partial class SongConfig
 		}
 	}
 
+	[Flags]
+	public enum SongState : uint
+	{
+		Option1 = 1,
+		Option2 = 2,
+		Option3 = 4,
+		Option4 = 8
+	}
+
 	public enum ChartKind
 	{
 		Stop,

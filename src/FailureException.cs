@@ -7,3 +7,13 @@ public sealed class FailureException : ApplicationException {
 	public FailureException() : base(AppResources.FailureMessage()) {
 	}
 }
+
+public sealed class EmptyAudioException : ApplicationException {
+	public EmptyAudioException() : base(AppResources.EmptyAudioMessage()) {
+	}
+}
+
+public sealed class ToolFailedException : ApplicationException {
+	public ToolFailedException() : base(AppResources.ToolFailedMessage()) {
+	}
+}
