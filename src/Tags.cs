@@ -31,3 +31,12 @@ internal struct IoCallbacks
 	internal TellCallback Tell;
 	#endregion
 }
+
+/// <summary>
+/// The origin of a SeekCallback offset, with the values of SEEK_SET, SEEK_CUR and SEEK_END.
+/// </summary>
+internal enum StreamState {
+	Begin = 0,
+	Current = 1,
+	End = 2
+}
