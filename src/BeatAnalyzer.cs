@@ -121,4 +121,13 @@ static partial class BeatAnalyzer
 			peakWeights[peak] = weight;
 		}
 	}
+
+	/// <summary>
+	/// Returns the exclusive end of the histogram window starting at <paramref name="start"/>
+	/// milliseconds: about 3% of the gap plus 4 ms wide.
+	/// </summary>
+	private static int fh(int start)
+	{
+		return start + start / 32 + 4;
+	}
 }

@@ -355,7 +355,7 @@ public sealed class MainForm : Form {
 		PeakDetector detector = new PeakDetector();
 		detector.Initialize(sampleReader, format);
 		detector.Process();
-		foreach (NoteEvent note in detector.GetResult().Events) {
+		foreach (NoteEvent note in detector.GetResult().Items) {
 			marks.Add((int)Math.Round(note.Time * 1000d));
 		}
 	}
