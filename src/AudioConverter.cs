@@ -22,24 +22,30 @@ sealed class AudioConverter : IDisposable {
 		long frameCount = source.DataLength / frameSize;
 		long endFrame = trimEnd == 0 ? frameCount : Math.Min((long)trimEnd * source.SampleRate / 1000, frameCount);
 		long startFrame = Math.Min((long)trimStart * source.SampleRate / 1000, endFrame);
-		uint dataSize = (uint)((endFrame - startFrame) * frameSize);
+		int dataSize = (int)((endFrame - startFrame) * frameSize);
 		using (FileStream output = File.Create(path)) {
-			BinaryWriter writer = new BinaryWriter(output);
-			writer.Write("RIFF".ToCharArray());
-			writer.Write(36 + dataSize);
-			writer.Write("WAVEfmt ".ToCharArray());
-			writer.Write(16);
-			writer.Write((short)1);
-			writer.Write((short)source.Channels);
-			writer.Write(source.SampleRate);
-			writer.Write(source.SampleRate * frameSize);
-			writer.Write((short)frameSize);
-			writer.Write((short)16);
-			writer.Write("data".ToCharArray());
-			writer.Write(dataSize);
-			writer.Flush();
+			WriteHeader(new BinaryWriter(output), source.Channels, source.SampleRate, dataSize);
 			source.CopyData(output, startFrame * frameSize, dataSize);
 		}
+	}
+
+	/// <summary>
+	/// Writes the 44-byte header of a 16-bit PCM WAV whose sample data follows it.
+	/// </summary>
+	internal static void WriteHeader(BinaryWriter writer, int channels, int sampleRate, int dataLength) {
+		writer.Write("RIFF".ToCharArray());
+		writer.Write(36 + dataLength);
+		writer.Write("WAVEfmt ".ToCharArray());
+		writer.Write(16);
+		writer.Write((short)1);
+		writer.Write((short)channels);
+		writer.Write(sampleRate);
+		writer.Write(sampleRate * channels * 2);
+		writer.Write((short)(channels * 2));
+		writer.Write((short)16);
+		writer.Write("data".ToCharArray());
+		writer.Write(dataLength);
+		writer.Flush();
 	}
 
 	public void Dispose() {

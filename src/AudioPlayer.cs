@@ -27,18 +27,7 @@ sealed class AudioPlayer : IDisposable {
 
 		MemoryStream stream = new MemoryStream(44 + dataLength);
 		BinaryWriter writer = new BinaryWriter(stream);
-		writer.Write(new char[] { 'R', 'I', 'F', 'F' });
-		writer.Write(36 + dataLength);
-		writer.Write(new char[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' });
-		writer.Write(16);
-		writer.Write((short)1);
-		writer.Write((short)channels);
-		writer.Write(sampleRate);
-		writer.Write(sampleRate * frameSize);
-		writer.Write((short)frameSize);
-		writer.Write((short)16);
-		writer.Write(new char[] { 'd', 'a', 't', 'a' });
-		writer.Write(dataLength);
+		AudioConverter.WriteHeader(writer, channels, sampleRate, dataLength);
 		writer.Write(samples, startFrame * frameSize, dataLength);
 		writer.Flush();
 		stream.Position = 0;

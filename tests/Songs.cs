@@ -35,19 +35,7 @@ static class Songs {
 			}
 		}
 		using (BinaryWriter writer = new BinaryWriter(File.Create(path))) {
-			int dataLength = samples.Length * channels * 2;
-			writer.Write("RIFF".ToCharArray());
-			writer.Write(36 + dataLength);
-			writer.Write("WAVEfmt ".ToCharArray());
-			writer.Write(16);
-			writer.Write((short)1);
-			writer.Write((short)channels);
-			writer.Write(Rate);
-			writer.Write(Rate * channels * 2);
-			writer.Write((short)(channels * 2));
-			writer.Write((short)16);
-			writer.Write("data".ToCharArray());
-			writer.Write(dataLength);
+			AudioConverter.WriteHeader(writer, channels, Rate, samples.Length * channels * 2);
 			foreach (short sample in samples) {
 				for (int channel = 0; channel < channels; channel++) {
 					writer.Write(sample);
