@@ -69,11 +69,17 @@ public sealed class CachedAudioStream : System.IO.MemoryStream
 		// The whole decoded stream is copied into memory before the reader is closed. After that,
 		// the returned stream does not depend on the file.
 		AudioFileReader reader = new AudioFileReader(path);
-		AudioFormat format = reader.eb();
-		byte[] bytes = ReadStreamBytes(reader);
-		CachedAudioStream stream = new CachedAudioStream(bytes, format, reader.ec(), reader.ed());
-		reader.Close();
-		return stream;
+		try
+		{
+			AudioFormat format = reader.eb();
+			byte[] bytes = ReadStreamBytes(reader);
+			CachedAudioStream stream = new CachedAudioStream(bytes, format, reader.ec(), reader.ed());
+			return stream;
+		}
+		finally
+		{
+			reader.Close();
+		}
 	}
 
 

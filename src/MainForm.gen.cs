@@ -296,10 +296,11 @@ public sealed class MainForm : Form {
 						startInfo.CreateNoWindow = true;
 						// The bundled encoder writes the final file at audioPath from the temp
 						// file, and a nonzero exit code aborts the import.
-						Process process = Process.Start(startInfo);
-						process.WaitForExit();
-						if (process.ExitCode != 0) {
-							throw new ToolFailedException();
+						using (Process process = Process.Start(startInfo)) {
+							process.WaitForExit();
+							if (process.ExitCode != 0) {
+								throw new ToolFailedException();
+							}
 						}
 					} finally {
 						try {
@@ -356,7 +357,7 @@ public sealed class MainForm : Form {
 		detector.Initialize(sampleReader, format);
 		detector.Process();
 		foreach (NoteEvent note in detector.GetResult().Items) {
-			marks.Add((int)Math.Round(note.Time * 1000d));
+			marks.Add((int)Math.Round(note.Time * 1000d, MidpointRounding.AwayFromZero));
 		}
 	}
 

@@ -54,7 +54,7 @@ static class VorbisNative
 	internal static extern double OvTimeTotal([In, Out] OggVorbisFile file, int link);
 
 	[DllImport("vorbisfile.dll", EntryPoint = "ov_crosslap", CallingConvention = CallingConvention.Cdecl), SuppressUnmanagedCodeSecurity]
-	internal static extern long OvCrosslap([In, Out] OggVorbisFile oldFile, [In, Out] OggVorbisFile newFile);
+	internal static extern int OvCrosslap([In, Out] OggVorbisFile oldFile, [In, Out] OggVorbisFile newFile);
 
 	/// <summary>
 	/// The buffer must hold at least length bytes. It is written through a raw pointer.

@@ -22,6 +22,13 @@ public class AudioTests {
 		Assert.Equal(3 * Songs.Rate, stream.GetLength());
 		Assert.Equal(3.0, stream.GetDuration(), 3);
 
+		byte[] bytes = File.ReadAllBytes(ogg);
+		Array.Clear(bytes, bytes.Length / 2, 64);
+		File.WriteAllBytes(ogg, bytes);
+		int handles = Directory.GetFiles("/proc/self/fd").Length;
+		Assert.Throws<FailureException>(() => CachedAudioStream.Load(ogg));
+		Assert.Equal(handles, Directory.GetFiles("/proc/self/fd").Length);
+
 		FailureException error = Assert.Throws<FailureException>(() => new AudioFileReader(Path.Combine(folder, "a.marks")));
 		Assert.Equal(AppResources.FailureMessage(), error.Message);
 	}
