@@ -179,7 +179,8 @@ public sealed class WaveformView : Control {
 			}
 			foreach (int mark in marks) {
 				if (mark != selectedMark) {
-					graphics.DrawLine(Pens.Green, PositionToX(mark), 0, PositionToX(mark), height);
+					int x = PositionToX(mark);
+					graphics.DrawLine(Pens.Green, x, 0, x, height);
 				}
 			}
 			if (selectedMark.HasValue) {
@@ -218,8 +219,7 @@ public sealed class WaveformView : Control {
 		int index = FindMark(e.X);
 		if (index == -1) {
 			int position = XToPosition(e.X);
-			marks.Add(position);
-			Invalidate();
+			AddMark(position);
 			if (MarkMoved != null) {
 				MarkMoved(this, new WaveformEditArgs(-1, position));
 			}
