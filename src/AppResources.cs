@@ -10,12 +10,12 @@ static class AppResources {
 	internal static string FailureMessage() { return manager.GetString("FailureMessage"); }
 	internal static string EmptyAudioMessage() { return manager.GetString("EmptyAudioMessage"); }
 	internal static string ToolFailedMessage() { return manager.GetString("ToolFailedMessage"); }
-	internal static string es() { return manager.GetString("Stop"); }
-	internal static string ep() { return manager.GetString("CanPrelude"); }
-	internal static string er() { return manager.GetString("NeedPrelude"); }
-	internal static string eq() { return manager.GetString("Dance"); }
-	internal static string eo() { return manager.GetString("CalmDance"); }
-	internal static string et() { return manager.GetString("SuperDance"); }
+	internal static string StopName() { return manager.GetString("Stop"); }
+	internal static string CanPreludeName() { return manager.GetString("CanPrelude"); }
+	internal static string NeedPreludeName() { return manager.GetString("NeedPrelude"); }
+	internal static string DanceName() { return manager.GetString("Dance"); }
+	internal static string CalmDanceName() { return manager.GetString("CalmDance"); }
+	internal static string SuperDanceName() { return manager.GetString("SuperDance"); }
 	internal static string AudioFilter() { return manager.GetString("AudioFilter"); }
 	internal static string AllFilesFilter() { return manager.GetString("AllFilesFilter"); }
 	internal static string OverwritePrompt() { return manager.GetString("OverwritePrompt"); }

@@ -22,21 +22,17 @@ public sealed class AudioFileReader : Stream {
 		return format;
 	}
 
-	public AudioFormat eb() {
-		return GetFormat();
-	}
-
 	/// <summary>
 	/// Gets the length in PCM frames.
 	/// </summary>
-	public long ec() {
+	public long GetFrameCount() {
 		return VorbisNative.OvPcmTotal(file, -1);
 	}
 
 	/// <summary>
 	/// Gets the duration in seconds.
 	/// </summary>
-	public double ed() {
+	public double GetDuration() {
 		return VorbisNative.OvTimeTotal(file, -1);
 	}
 
@@ -53,7 +49,7 @@ public sealed class AudioFileReader : Stream {
 	}
 
 	public override long Length {
-		get { return ec() * format.GetChannels() * 2; }
+		get { return GetFrameCount() * format.GetChannels() * 2; }
 	}
 
 	public override long Position {

@@ -22,20 +22,20 @@ static partial class BeatAnalyzer
 
 		// Перебираем начала всех нот
 		ItemCursor<NoteEvent> outer = items.GetCursor();
-		while (outer.pp())
+		while (outer.HasNext())
 		{
-			NoteEvent current = outer.xa();
+			NoteEvent current = outer.Next();
 
 			// Расчёт межзвуковых расстояний
 			ItemCursor<NoteEvent> inner = items.GetCursor();
-			NoteEvent other = inner.xa();
+			NoteEvent other = inner.Next();
 			while (other != current)
 			{
-				other = inner.xa();
+				other = inner.Next();
 			}
-			while (inner.pp())
+			while (inner.HasNext())
 			{
-				other = inner.xa();
+				other = inner.Next();
 				// Gaps are rounded to whole milliseconds. For example, 0.5004 s becomes 500.
 				int distance = (int)System.Math.Round((current.Time - other.Time) * 1000);
 				// The scan stops at the first gap of 2500 ms or more.
@@ -64,7 +64,7 @@ static partial class BeatAnalyzer
 			int start = end;
 			while (end < distanceTotal)
 			{
-				if (end >= fh(start))
+				if (end >= WindowEnd(start))
 				{
 					// Отнимание
 					sum -= histogram[start++];
@@ -90,7 +90,7 @@ static partial class BeatAnalyzer
 			}
 
 			// Узнать конец интервала
-			end = fh(bestStart);
+			end = WindowEnd(bestStart);
 
 			// Если превышена граница гистограммы, обрезать
 			if (end > distanceTotal)
@@ -126,7 +126,7 @@ static partial class BeatAnalyzer
 	/// Returns the exclusive end of the histogram window starting at <paramref name="start"/>
 	/// milliseconds: about 3% of the gap plus 4 ms wide.
 	/// </summary>
-	private static int fh(int start)
+	private static int WindowEnd(int start)
 	{
 		return start + start / 32 + 4;
 	}

@@ -71,10 +71,9 @@ public sealed class CachedAudioStream : System.IO.MemoryStream
 		AudioFileReader reader = new AudioFileReader(path);
 		try
 		{
-			AudioFormat format = reader.eb();
+			AudioFormat format = reader.GetFormat();
 			byte[] bytes = ReadStreamBytes(reader);
-			CachedAudioStream stream = new CachedAudioStream(bytes, format, reader.ec(), reader.ed());
-			return stream;
+			return new CachedAudioStream(bytes, format, reader.GetFrameCount(), reader.GetDuration());
 		}
 		finally
 		{

@@ -12,12 +12,12 @@ sealed class ItemCursor<T> {
 	}
 
 	/// <summary>Tells whether an item remains.</summary>
-	public bool pp() {
+	public bool HasNext() {
 		return node != null;
 	}
 
 	/// <summary>Returns the current item and moves to the one before it.</summary>
-	public T xa() {
+	public T Next() {
 		T item = node.Value;
 		node = node.Previous;
 		return item;

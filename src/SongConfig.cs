@@ -191,12 +191,12 @@ sealed partial class SongConfig
 		ChartKind value = kind;
 		switch (value)
 		{
-			case ChartKind.Stop: return AppResources.es();
-			case ChartKind.CanPrelude: return AppResources.ep();
-			case ChartKind.NeedPrelude: return AppResources.er();
-			case ChartKind.Dance: return AppResources.eq();
-			case ChartKind.CalmDance: return AppResources.eo();
-			case ChartKind.SuperDance: return AppResources.et();
+			case ChartKind.Stop: return AppResources.StopName();
+			case ChartKind.CanPrelude: return AppResources.CanPreludeName();
+			case ChartKind.NeedPrelude: return AppResources.NeedPreludeName();
+			case ChartKind.Dance: return AppResources.DanceName();
+			case ChartKind.CalmDance: return AppResources.CalmDanceName();
+			case ChartKind.SuperDance: return AppResources.SuperDanceName();
 			default: return null;
 		}
 	}

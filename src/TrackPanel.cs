@@ -14,8 +14,7 @@ public sealed partial class TrackPanel : System.Windows.Forms.ScrollableControl
 		public string Text;
 		public int Kind;
 		public object Value;
-		// The item is selected.
-		public bool vf;
+		public bool Selected;
 	}
 
 	public sealed class TrackEventArgs : EventArgs {
@@ -98,7 +97,7 @@ public sealed partial class TrackPanel : System.Windows.Forms.ScrollableControl
 
 	private void SetSelected(int index, bool selected) {
 		TrackItem item = GetItem(index);
-		item.vf = selected;
+		item.Selected = selected;
 		GetRow(index).Display(item);
 	}
 
@@ -172,8 +171,8 @@ public sealed partial class TrackPanel : System.Windows.Forms.ScrollableControl
 			Tag = item;
 			textLabel.Text = item.Text;
 			kindBox.SelectedIndex = item.Kind;
-			BackColor = item.vf ? SystemColors.Highlight : Color.Empty;
-			textLabel.ForeColor = item.vf ? SystemColors.HighlightText : Color.Empty;
+			BackColor = item.Selected ? SystemColors.Highlight : Color.Empty;
+			textLabel.ForeColor = item.Selected ? SystemColors.HighlightText : Color.Empty;
 		}
 
 		private void kindBox_SelectedIndexChanged(object sender, EventArgs e) {
@@ -197,7 +196,7 @@ public sealed partial class TrackPanel : System.Windows.Forms.ScrollableControl
 		{
 			// Every child's Tag must be a TrackItem, or the cast throws. The iterator is lazy, so
 			// Controls is read at enumeration time.
-			if (((TrackItem)Controls[index].Tag).vf)
+			if (((TrackItem)Controls[index].Tag).Selected)
 			{
 				yield return index;
 			}

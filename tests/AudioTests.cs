@@ -49,7 +49,7 @@ public class AudioTests {
 		}
 		Songs.Run("oggenc", string.Format(StringResolver.Resolve(1448548060), ogg, trimmed));
 		using (AudioFileReader reader = new AudioFileReader(ogg)) {
-			Assert.Equal(30.0, reader.ed(), 3);
+			Assert.Equal(30.0, reader.GetDuration(), 3);
 		}
 		List<int> marks = new List<int>();
 		using (MainForm form = new MainForm()) {
