@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// referenced for as long as the decoder can call it.
 /// </summary>
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-internal delegate int SeekCallback(IntPtr dataSource, long offset, StreamState origin);
+internal delegate int SeekCallback(IntPtr dataSource, long offset, SeekWhence origin);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 internal delegate uint ReadCallback(IntPtr buffer, uint size, uint count, IntPtr dataSource);
@@ -35,7 +35,7 @@ internal struct IoCallbacks
 /// <summary>
 /// The origin of a SeekCallback offset, with the values of SEEK_SET, SEEK_CUR and SEEK_END.
 /// </summary>
-internal enum StreamState {
+internal enum SeekWhence {
 	Begin = 0,
 	Current = 1,
 	End = 2

@@ -141,7 +141,7 @@ public sealed class MainForm : Form {
 		waveformView.BackgroundImage = null;
 		waveformView.Font = null;
 		waveformView.Name = StringResolver.Resolve(1448546777);
-		waveformView.MarkMoved += new WaveformView.ResetHandler(waveformView_MarkMoved);
+		waveformView.MarkMoved += new WaveformView.MarkMovedHandler(waveformView_MarkMoved);
 		waveformView.SelectionChanged += new EventHandler(waveformView_SelectionChanged);
 
 		marksGroupBox.AccessibleDescription = null;

@@ -36,7 +36,7 @@ sealed class PeakDetector {
 		double[] mono = new double[windowFrames];
 		double[] levels = new double[windowCount];
 		for (int window = 0; window < windowCount; window++) {
-			reader.ReadFrames(buffer);
+			reader.ReadBytes(buffer);
 			for (int frame = 0; frame < windowFrames; frame++) {
 				int sum = 0;
 				for (int channel = 0; channel < channels; channel++) {

@@ -21,9 +21,8 @@ sealed class SampleReader : IDisposable {
 		return length / (channels * 2);
 	}
 
-	public int ReadFrames(byte[] buffer) {
-		// Counts bytes, not frames, despite the method name; it returns 0 once the whole length
-		// has been read.
+	public int ReadBytes(byte[] buffer) {
+		// Returns 0 once the whole length has been read.
 		int count = Math.Min(buffer.Length, length - position);
 		Array.Copy(data, position, buffer, 0, count);
 		position += count;

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// on a mark selects it and a drag moves it.
 /// </summary>
 public sealed class WaveformView : Control {
-	public delegate void ResetHandler(object sender, WaveformEditArgs e);
+	public delegate void MarkMovedHandler(object sender, WaveformEditArgs e);
 
 	/// <summary>
 	/// Describes a mark that moved; an old position of -1 means the mark was just added.
@@ -47,7 +47,7 @@ public sealed class WaveformView : Control {
 	private int dragIndex = -1;
 	private int dragOrigin;
 
-	public event ResetHandler MarkMoved;
+	public event MarkMovedHandler MarkMoved;
 	public event EventHandler SelectionChanged;
 
 	public WaveformView() {
