@@ -469,7 +469,7 @@ public sealed class MainForm : Form {
 		Icon = AppResources.AppIcon();
 		trackPanel.Comparer = new TrackComparer();
 		// Kinds 0 to 5 are registered in order, so a list index equals its ChartKind value.
-		for (int kind = 0; kind < 6; kind++) {
+		for (int kind = 0; kind < (int)SongConfig.ChartKind.MarkKindTotal; kind++) {
 			trackPanel.KindNames.Add(SongConfig.KindName((SongConfig.ChartKind)kind));
 		}
 		try {
@@ -611,7 +611,7 @@ public sealed class MainForm : Form {
 
 	private void OnPlaybackEnded(object sender) {
 		// A late event from a player that has already been replaced is ignored.
-		if (sender == (object)player) {
+		if (sender == player) {
 			StopPlayback();
 		}
 	}
@@ -710,8 +710,6 @@ public sealed class MainForm : Form {
 	}
 
 	private sealed class TrackComparer : IComparer {
-		public TrackComparer() {
-		}
 		public int Compare(object x, object y) {
 			// Panel values are compared as boxed ints; any other type throws.
 			return ((int)x).CompareTo((int)y);

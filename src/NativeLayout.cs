@@ -11,6 +11,4 @@ sealed class NativeLayout {
 	internal int Offset;
 	internal int Length;
 	internal IntPtr Handle;
-	public NativeLayout() {
-	}
 }

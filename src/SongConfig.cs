@@ -188,8 +188,7 @@ sealed partial class SongConfig
 
 	public static string KindName(ChartKind kind)
 	{
-		ChartKind value = kind;
-		switch (value)
+		switch (kind)
 		{
 			case ChartKind.Stop: return AppResources.StopName();
 			case ChartKind.CanPrelude: return AppResources.CanPreludeName();
